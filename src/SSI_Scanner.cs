@@ -7,9 +7,17 @@ using System.IO;
 
 namespace Zebra_SSI_Scanner
 {
-    class SSI_Scanner
+    public class SSI_Scanner
     {
         #region Constructors
+
+        /// <summary>
+        /// Registers the code pages (Windows-1252) that the serial ports use
+        /// </summary>
+        static SSI_Scanner()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
 
         public SSI_Scanner()
         {
@@ -293,6 +301,11 @@ namespace Zebra_SSI_Scanner
                 return;
             }
 
+            _Port = port;
+            _Rate = rate;
+            _Parity = parity;
+            _StopBits = stopbits;
+            _DataBits = databits;
             if (_Port == null)
             {
                 result = false;
