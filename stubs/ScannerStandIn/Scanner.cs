@@ -59,7 +59,7 @@ namespace ScannerStandIn
         private readonly byte[] image;
         private int nextBarcode;
         private bool snapshot;
-        private bool sentLast;
+        private DateTime lastSent;
         private int records;
         private int recordBytes;
 
@@ -185,7 +185,6 @@ namespace ScannerStandIn
                 if (b < 0) return null;
                 packet.Add((byte)b);
             }
-            sentLast = false;
             Console.WriteLine("<- " + BitConverter.ToString(packet.ToArray()));
             return packet.ToArray();
         }
@@ -283,7 +282,7 @@ namespace ScannerStandIn
             reply[1] = 0x07;
             Array.Copy(frame, 2, reply, 2, Math.Min(5, frame.Length - 4));
             Checksum(reply.Skip(1).Take(7).ToArray()).CopyTo(reply, 8);
-            Send(reply);
+            Send(reply, false);
         }
 
         #endregion
@@ -337,13 +336,14 @@ namespace ScannerStandIn
         }
 
         /// <summary>
-        /// Writes to the host, about 0.3 s after the last packet when two are sent in a row
+        /// Writes to the host, packets at least 0.3 s apart: the host reads one packet for each arrival of data
         /// </summary>
-        private void Send(byte[] bytes)
+        private void Send(byte[] bytes, bool pause = true)
         {
-            if (sentLast) Thread.Sleep(300);
+            TimeSpan wait = lastSent.AddMilliseconds(300) - DateTime.Now;
+            if (pause && wait > TimeSpan.Zero) Thread.Sleep(wait);
             write(master, bytes, bytes.Length);
-            sentLast = true;
+            lastSent = DateTime.Now;
             Console.WriteLine("-> " + BitConverter.ToString(bytes));
         }
 
