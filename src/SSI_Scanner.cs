@@ -686,7 +686,7 @@ namespace Zebra_SSI_Scanner
                     if (logging) Log("ACK received");
                     #endregion
                 }
-                else if (rawData == "05-D1-00-00-01-FF-29")
+                else if (data[1] == 0xD1)
                 {
                     #region NAK
                     type = DATATYPE.NAK;
@@ -1196,6 +1196,7 @@ namespace Zebra_SSI_Scanner
                     else
                     {
                         x = 0;
+                        bytecount = 0;
                         while (bytecount < 10)
                         {
                             if (fwPort.BytesToRead > 0)
@@ -1308,6 +1309,7 @@ namespace Zebra_SSI_Scanner
                             else
                             {
                                 x = 0;
+                                bytecount = 0;
                                 while (bytecount < 10)
                                 {
                                     if (fwPort.BytesToRead > 0)
@@ -1645,7 +1647,7 @@ namespace Zebra_SSI_Scanner
             bw.Close();
 
 
-            gotImageEvent("image.jpg");
+            gotImageEvent?.Invoke("image.jpg");
         }
 
         #endregion

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 using static Zebra_SSI_Scanner.SSI_Scanner;
 
@@ -164,6 +166,8 @@ namespace Zebra_SSI_Scanner.Tests
             session.Next(DATATYPE.ACK);
             session.Scanner.SendData(new byte[] { 0x05, 0xE6, 0x04, 0x00, 0x01, 0xFF, 0x11 });
             session.Next(DATATYPE.NAK);
+            session.Scanner.SendData(new byte[] { 0x04, 0x01, 0x04, 0x00, 0xFF, 0xF7 });
+            Assert.Equal("05-D1-00-00-02-FF-28", session.Next(DATATYPE.NAK).raw);
         }
 
         [Fact]
@@ -191,10 +195,21 @@ namespace Zebra_SSI_Scanner.Tests
             Assert.True(session.Images.TryTake(out string image, TimeSpan.FromSeconds(30)));
             Assert.Equal("image.jpg", image);
             Assert.Equal(picture, File.ReadAllBytes(image));
+
+            session.Scanner.Close();
+            SSI_Scanner withoutImageHandler = new SSI_Scanner(session.Link, RATE._9600, PARITY.NONE, STOPBITS.ONE, DATABITS.EIGHT, out bool result, out string message);
+            BlockingCollection<string> seen = new BlockingCollection<string>();
+            withoutImageHandler.gotDataEvent += (type, data, symbology, raw) => seen.Add(data);
+            withoutImageHandler.CaptureImage();
+            string seenData;
+            do Assert.True(seen.TryTake(out seenData, TimeSpan.FromSeconds(30))); while (seenData != "Image Transfer Complete.");
+            withoutImageHandler.FirmwareRevision();
+            do Assert.True(seen.TryTake(out seenData, TimeSpan.FromSeconds(30))); while (seenData != Revision);
+            withoutImageHandler.Close();
         }
 
         [Fact]
-        public void FirmwareUpdate_LoadsTheFileAndReopensThePort()
+        public async Task FirmwareUpdate_LoadsTheFileAndReopensThePort()
         {
             byte[] records = Enumerable.Range(0, 3).SelectMany(r => new byte[] { 32, 0, 0, 0 }.Concat(Enumerable.Range(0, 32).Select(i => (byte)(r + i)))).ToArray();
             string file = Path.GetTempFileName();
@@ -212,6 +227,10 @@ namespace Zebra_SSI_Scanner.Tests
             Assert.StartsWith("Firmware load successful.  Scanner will reboot.", session.NextData(DATATYPE.FIRMWARE));
             session.Scanner.FirmwareRevision();
             Assert.Equal(Revision, session.NextData(DATATYPE.REPLY_REVISION));
+
+            await Task.Run(() => session.Scanner.FirmwareUpdate(file, RATE._153600)).WaitAsync(TimeSpan.FromSeconds(60));
+            Assert.Equal("Loading Firmware: 9600 BAUD", session.NextData(DATATYPE.FIRMWARE));
+            Assert.StartsWith("Firmware load successful.", session.NextData(DATATYPE.FIRMWARE));
         }
 
         [Fact]

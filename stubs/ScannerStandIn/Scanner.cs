@@ -51,6 +51,7 @@ namespace ScannerStandIn
         private const string Revision = "STANDIN-R01 1 1 ";
         private static readonly byte[] ACK = { 0x04, 0xD0, 0x00, 0x00, 0xFF, 0x2C };
         private static readonly byte[] NAK = { 0x05, 0xD1, 0x00, 0x00, 0x01, 0xFF, 0x29 };
+        private static readonly byte[] Opcodes = { 0xA3, 0xC6, 0xC7, 0xC8, 0xE4, 0xE5, 0xE6, 0xE9, 0xEA, 0xEE, 0xF7 };
 
         private readonly int master;
         private readonly BlockingCollection<byte> received = new BlockingCollection<byte>();
@@ -202,6 +203,12 @@ namespace ScannerStandIn
                 return;
             }
             if (packet[1] == 0xD0 || packet[1] == 0xD1) return;
+            // An opcode it doesn't know: NAK, cause 0x02 (bad context)
+            if (Array.IndexOf(Opcodes, packet[1]) < 0)
+            {
+                Send(Build(0xD1, 0x00, new byte[] { 0x02 }));
+                return;
+            }
             Send(ACK);
 
             switch (packet[1])
@@ -267,7 +274,8 @@ namespace ScannerStandIn
         }
 
         /// <summary>
-        /// Answers a firmware frame: the ping and each record get a frame whose byte 7 is 0x00 (done)
+        /// Answers a firmware frame: the ping and each record get a frame whose byte 7 is 0x00 (done),
+        /// but a ping for a rate above 115200 (code 0x05), which it can't do: 0x01 (not ready)
         /// </summary>
         private void Frame(byte[] frame)
         {
@@ -281,6 +289,7 @@ namespace ScannerStandIn
             reply[0] = 0x02;
             reply[1] = 0x07;
             Array.Copy(frame, 2, reply, 2, Math.Min(5, frame.Length - 4));
+            if (ping && frame[7] > 0x05) reply[7] = 0x01;
             Checksum(reply.Skip(1).Take(7).ToArray()).CopyTo(reply, 8);
             Send(reply, false);
         }
