@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -196,16 +195,13 @@ namespace Zebra_SSI_Scanner.Tests
             Assert.Equal("image.jpg", image);
             Assert.Equal(picture, File.ReadAllBytes(image));
 
-            session.Scanner.Close();
-            SSI_Scanner withoutImageHandler = new SSI_Scanner(session.Link, RATE._9600, PARITY.NONE, STOPBITS.ONE, DATABITS.EIGHT, out bool result, out string message);
-            BlockingCollection<string> seen = new BlockingCollection<string>();
-            withoutImageHandler.gotDataEvent += (type, data, symbology, raw) => seen.Add(data);
-            withoutImageHandler.CaptureImage();
-            string seenData;
-            do Assert.True(seen.TryTake(out seenData, TimeSpan.FromSeconds(30))); while (seenData != "Image Transfer Complete.");
-            withoutImageHandler.FirmwareRevision();
-            do Assert.True(seen.TryTake(out seenData, TimeSpan.FromSeconds(30))); while (seenData != Revision);
-            withoutImageHandler.Close();
+            using StandInSession withoutImageHandler = new StandInSession(false, file);
+            Assert.True(withoutImageHandler.Open());
+            withoutImageHandler.Scanner.CaptureImage();
+            Assert.Equal("Receiving Image:  700 bytes", withoutImageHandler.NextData(DATATYPE.IMAGE));
+            Assert.Equal("Image Transfer Complete.", withoutImageHandler.NextData(DATATYPE.IMAGE));
+            withoutImageHandler.Scanner.FirmwareRevision();
+            Assert.Equal(Revision, withoutImageHandler.NextData(DATATYPE.REPLY_REVISION));
         }
 
         [Fact]

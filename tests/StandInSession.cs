@@ -20,12 +20,18 @@ namespace Zebra_SSI_Scanner.Tests
         private readonly BlockingCollection<(SSI_Scanner.DATATYPE type, string data, string symbology, string raw)> events = new();
 
         /// <param name="standInArgs">image file and barcodes for the stand-in</param>
-        public StandInSession(params string[] standInArgs)
+        public StandInSession(params string[] standInArgs) : this(true, standInArgs)
+        {
+        }
+
+        /// <param name="watchImages">whether gotImageEvent gets a handler</param>
+        /// <param name="standInArgs">image file and barcodes for the stand-in</param>
+        public StandInSession(bool watchImages, params string[] standInArgs)
         {
             ScannerStandIn.Scanner standIn = new ScannerStandIn.Scanner(standInArgs.Prepend(Link).ToArray());
             new Thread(standIn.Run) { IsBackground = true }.Start();
             Scanner.gotDataEvent += (type, data, symbology, raw) => events.Add((type, data, symbology, raw));
-            Scanner.gotImageEvent += file => Images.Add(file);
+            if (watchImages) Scanner.gotImageEvent += file => Images.Add(file);
         }
 
         public bool Open()
