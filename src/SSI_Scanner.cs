@@ -1063,9 +1063,6 @@ namespace Zebra_SSI_Scanner
             DateTime start = DateTime.Now;
 
 
-            // Enable WDT disable host msgs.  //Packet sent by SSI 1.3 software
-            byte[] pack = new byte[] { 0x06, 0xEE, 0x04, 0x00, 0x46, 0x44, 0xFE, 0x7E };
-
             #region Check File
             if (!File.Exists(firmwareFile))
             {
@@ -1078,7 +1075,8 @@ namespace Zebra_SSI_Scanner
                 #region Enter SSI Mode and Close scanner port
                 if (!skipSsi)
                 {
-                    SendData(pack);
+                    // Enable WDT disable host msgs.  //Packet sent by SSI 1.3 software
+                    SendData(SSI_Scanner_Utilities.FLASH_MODE);
                     System.Threading.Thread.Sleep(8000);
                 }
 
