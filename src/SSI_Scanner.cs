@@ -590,7 +590,6 @@ namespace Zebra_SSI_Scanner
                 #endregion
                 if (logging) Log("Image packet");
 
-                byte[] imageData = data;
                 if (!gettingImage)
                 {
                     if (data.Length < 16)
@@ -621,7 +620,7 @@ namespace Zebra_SSI_Scanner
                     GotDataEvent(DATATYPE.IMAGE, "Receiving Image:  " + imgSize + " bytes", "", "");
 
                     imageBuffer = new byte[data.Length - 16];
-                    Array.Copy(imageData, 14, imageBuffer, 0, data.Length - 16);
+                    Array.Copy(data, 14, imageBuffer, 0, data.Length - 16);
                     currentImagePosition = data.Length - 16;
                 }
                 else
@@ -638,7 +637,7 @@ namespace Zebra_SSI_Scanner
                     }
 
                     EnsureImageCapacity(currentImagePosition + (data.Length - 6));
-                    Array.Copy(imageData, 4, imageBuffer, currentImagePosition, data.Length - 6);
+                    Array.Copy(data, 4, imageBuffer, currentImagePosition, data.Length - 6);
                     currentImagePosition += data.Length - 6;
                 }
 
@@ -1199,8 +1198,7 @@ namespace Zebra_SSI_Scanner
                         {
                             if (fwPort.BytesToRead > 0)
                             {
-                                byte b = (byte)fwPort.ReadByte();
-                                response[bytecount++] = b;
+                                response[bytecount++] = (byte)fwPort.ReadByte();
                             }
                             else
                             {
@@ -1416,8 +1414,7 @@ namespace Zebra_SSI_Scanner
                                     {
                                         if (fwPort.BytesToRead > 0)
                                         {
-                                            byte b = (byte)fwPort.ReadByte();
-                                            response[bytecount++] = b;
+                                            response[bytecount++] = (byte)fwPort.ReadByte();
                                         }
                                         else
                                         {

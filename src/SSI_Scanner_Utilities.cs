@@ -315,8 +315,7 @@ namespace Zebra_SSI_Scanner
                 if (i == 0) { break; } //exit loop since no other line break was found
             }
 
-            string strBarcodeParam = BarcodeParam.ToString();
-            int getPacketSize = strBarcodeParam.Length / 4 + 4;
+            int getPacketSize = BarcodeParam.Length / 4 + 4;
             byte[] getPacket = new byte[getPacketSize];
             getPacket[0] = Convert.ToByte(getPacketSize);
             getPacket[1] = 0xC7;
@@ -324,11 +323,11 @@ namespace Zebra_SSI_Scanner
             getPacket[3] = 0x00;
 
             int j = 4;
-            for (int i2 = 0; i2 < strBarcodeParam.Length; i2++)
+            for (int i2 = 0; i2 < BarcodeParam.Length; i2++)
             {
-                i2 = strBarcodeParam.IndexOf("x", i2) + 1;
+                i2 = BarcodeParam.IndexOf("x", i2) + 1;
                 if (i2 == 0) { break; } //exit loop since no other "x" was found
-                string Hexnum = strBarcodeParam.Substring(i2, 2);
+                string Hexnum = BarcodeParam.Substring(i2, 2);
                 getPacket[j] = Convert.ToByte(Hexnum, 16);
                 j++;
             }
