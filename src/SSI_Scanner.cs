@@ -510,12 +510,12 @@ namespace Zebra_SSI_Scanner
                 data = new byte[count];
 
                 partial.CopyTo(data, 0);
-                int xx = 3;
-                int zz = 0;
+                int position = 3;
+                int waits = 0;
 
-                while (xx < count)
+                while (position < count)
                 {
-                    if (zz > 200)
+                    if (waits > 200)
                     {
                         break;
                     }
@@ -528,12 +528,12 @@ namespace Zebra_SSI_Scanner
                     if (sPort.BytesToRead == 0)
                     {
                         System.Threading.Thread.Sleep(5);
-                        zz++;
+                        waits++;
                     }
                     else
                     {
-                        data[xx] = Convert.ToByte(sPort.ReadByte());
-                        xx++;
+                        data[position] = Convert.ToByte(sPort.ReadByte());
+                        position++;
                     }
                 }
                 #endregion
