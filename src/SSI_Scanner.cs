@@ -1086,8 +1086,8 @@ namespace Zebra_SSI_Scanner
                 #endregion
 
                 #region Open Firmware File
-                bool display = false;
-                bool inloop = true;
+                bool waiting = false;
+                bool finished = true;
                 int x;
 
                 byte[] firmware = File.ReadAllBytes(firmwareFile);
@@ -1171,20 +1171,20 @@ namespace Zebra_SSI_Scanner
                 fwPort.Write(sendpacket, 0, 10);
                 if (logging) Log("Ping packet: " + BitConverter.ToString(sendpacket));
 
-                inloop = false;
+                finished = false;
                 x = 0;
 
-                bool gotoloop = false;
+                bool ready = false;
                 byte[] response = new byte[10];
                 int bytecount = 0;
 
-                while (!inloop)
+                while (!finished)
                 {
                     if (fwPort.BytesToRead == 0)
                     {
                         if (x == 500)
                         {
-                            inloop = true;
+                            finished = true;
                             if (logging) Log("Timed out waiting for 1st response");
                         }
                         System.Threading.Thread.Sleep(10);
@@ -1221,30 +1221,30 @@ namespace Zebra_SSI_Scanner
                                 fwPort.BaudRate = newbaud;
                                 fwPort.Open();
                                 if (logging) Log("Reopened port at rate: " + fwPort.BaudRate);
-                                inloop = true;
-                                gotoloop = true;
+                                finished = true;
+                                ready = true;
                             }
                         }
                         else
                         {
                             if (logging) Log("Error.  Response packet: " + BitConverter.ToString(response));
-                            inloop = true;
+                            finished = true;
                         }
                     }
                 }
                 #endregion
 
                 #region Handle Invalid Response
-                if (!gotoloop)
+                if (!ready)
                 {
                     if (logging) Log("Not ready to go.");
-                    inloop = false;
-                    while (!inloop)
+                    finished = false;
+                    while (!finished)
                     {
                         switch (newrate)
                         {
                             case 0x00:
-                                inloop = true;
+                                finished = true;
                                 break;
                             case 0x01:
                                 newbaud = 9600;
@@ -1292,13 +1292,13 @@ namespace Zebra_SSI_Scanner
                         fwPort.Write(sendpacket, 0, 10);
                         if (logging) Log("Ping Packet: " + BitConverter.ToString(sendpacket));
 
-                        display = true;
+                        waiting = true;
                         x = 0;
-                        while (display)
+                        while (waiting)
                         {
                             if (fwPort.BytesToRead == 0)
                             {
-                                if (x == 200) display = false;
+                                if (x == 200) waiting = false;
                                 System.Threading.Thread.Sleep(10);
                                 x++;
                             }
@@ -1328,14 +1328,14 @@ namespace Zebra_SSI_Scanner
                                         fwPort.Open();
                                         System.Threading.Thread.Sleep(25);
                                         if (logging) Log("Reopened port at rate: " + fwPort.BaudRate);
-                                        display = false;
-                                        inloop = true;
-                                        gotoloop = true;
+                                        waiting = false;
+                                        finished = true;
+                                        ready = true;
                                     }
                                 }
                                 else
                                 {
-                                    inloop = true;
+                                    finished = true;
                                 }
 
                             }
@@ -1343,27 +1343,27 @@ namespace Zebra_SSI_Scanner
                     }
                 }
 
-                if (!gotoloop)
+                if (!ready)
                 {
                     GotDataEvent(DATATYPE.FIRMWARE, "Barcode scanner did not respond to Ping.", "", "");
                 }
                 #endregion
 
                 #region Send Firmware
-                if (gotoloop)
+                if (ready)
                 {
                     if (logging) Log("Ready to go.");
                     GotDataEvent(DATATYPE.FIRMWARE, "Loading Firmware: " + fwPort.BaudRate + " BAUD", "", "");
-                    inloop = false;
+                    finished = false;
                     int offset = 8;
                     int packetnum = 0;
 
-                    while (!inloop)
+                    while (!finished)
                     {
 
                         if (offset >= firmware.Length - 4)
                         {
-                            inloop = true;
+                            finished = true;
                         }
                         else
                         {
@@ -1388,20 +1388,20 @@ namespace Zebra_SSI_Scanner
                             fwPort.Write(tosend, 0, length + 4);
 
                             offset += length;
-                            display = true;
+                            waiting = true;
                             x = 0;
 
-                            while (display)
+                            while (waiting)
                             {
                                 bytecount = 0;
                                 if (fwPort.BytesToRead == 0)
                                 {
                                     if (x == 1500)
                                     {
-                                        display = false;
+                                        waiting = false;
                                         GotDataEvent(DATATYPE.FIRMWARE, "Timeout loading firmware.", "", "");
                                         if (logging) Log("Timeout loading firmware.");
-                                        inloop = true;
+                                        finished = true;
                                         bytecount = 100;
                                     }
                                     System.Threading.Thread.Sleep(10);
@@ -1423,8 +1423,8 @@ namespace Zebra_SSI_Scanner
                                                 if (logging) Log("Timout");
                                                 bytecount = 100;
                                                 GotDataEvent(DATATYPE.FIRMWARE, "Timeout loading firmware.", "", "");
-                                                display = false;
-                                                inloop = true;
+                                                waiting = false;
+                                                finished = true;
                                             }
 
                                             if (logging) Log("Sleeping 5");
@@ -1438,13 +1438,13 @@ namespace Zebra_SSI_Scanner
                                         if (logging) Log("Response packet: " + BitConverter.ToString(response));
                                         if ((response[7] >= 0) && (response[7] <= 0x0F))
                                         {
-                                            display = false;
+                                            waiting = false;
                                         }
                                     }
                                     else
                                     {
-                                        display = false;
-                                        inloop = true;
+                                        waiting = false;
+                                        finished = true;
                                         if (logging) Log("Error.  Response Packet: " + BitConverter.ToString(response));
                                         GotDataEvent(DATATYPE.FIRMWARE, "Error loading firmware.  Bad response.", "", "");
                                     }
@@ -1454,12 +1454,12 @@ namespace Zebra_SSI_Scanner
                     }
 
                     #region Last response packet
-                    display = true;
-                    if (bytecount > 99) display = false;
+                    waiting = true;
+                    if (bytecount > 99) waiting = false;
                     x = 0;
                     bytecount = 0;
 
-                    while (display)
+                    while (waiting)
                     {
                         if (fwPort.BytesToRead > 0)
                         {
@@ -1474,7 +1474,7 @@ namespace Zebra_SSI_Scanner
                                 string output = string.Format("{0}:{1:00}.{2:000}", min, sec, ms);
 
                                 GotDataEvent(DATATYPE.FIRMWARE, "Firmware load successful.  Scanner will reboot.    Time elapsed: " + output, "", "");
-                                display = false;
+                                waiting = false;
                             }
                         }
                         else
@@ -1483,7 +1483,7 @@ namespace Zebra_SSI_Scanner
                             {
                                 bytecount = 100;
                                 GotDataEvent(DATATYPE.FIRMWARE, "Timeout waiting for flash write.", "", "");
-                                display = false;
+                                waiting = false;
                             }
                             System.Threading.Thread.Sleep(250);
                             x++;
