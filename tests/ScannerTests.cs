@@ -8,7 +8,7 @@ using static Zebra_SSI_Scanner.SSI_Scanner;
 namespace Zebra_SSI_Scanner.Tests
 {
     /// <summary>
-    /// The jobs of SSI_Scanner, each run against the scanner stand-in as a caller runs it
+    /// What SSI_Scanner does, each part run against the scanner stand-in as a caller runs it
     /// </summary>
     public class ScannerTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace Zebra_SSI_Scanner.Tests
 {
     /// <summary>
-    /// The rules of the packet utilities that the scanner's jobs rest on
+    /// The rules of the packet utilities that the scanner's commands rest on
     /// </summary>
     public class UtilitiesTests
     {
